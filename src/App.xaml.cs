@@ -21,16 +21,17 @@ namespace ModLauncherWPF
                 // is expected to throw InvalidOperationException, which leads to the error box.
                 bool bInitializeSteam = Steamworks.SteamAPI.InitSafe();
                 string SteamLanguage = Launcher.GetSteamLanguage();
-                // ConvertToLocale expects a game language code such as "INT", so a Steam name like
-                // "english" finds no entry and falls back to "en".
-                string Locale = Launcher.ConvertToLocale(SteamLanguage);
+                Launcher.EnableBigPicture(SteamUtils.IsSteamInBigPictureMode());
+                string GameLanguage = Launcher.GetGameLanguage();
+                // ConvertToLocale takes the game language code, such as "FRA", that the Steam
+                // language maps to.
+                string Locale = Launcher.ConvertToLocale(GameLanguage);
 
                 System.Console.WriteLine("Steam Language: {0}, Locale: {1}", SteamLanguage, Locale);
 
                 // Set before any window is built so resources load in this culture.
                 Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(Locale);
 
-                string GameLanguage = Launcher.GetGameLanguage();
                 Localizer.SetLanguage(GameLanguage);
             }
             catch (InvalidOperationException ex)

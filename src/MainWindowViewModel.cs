@@ -300,8 +300,7 @@ namespace ModLauncherWPF
         //  Event handlers
         private void ToggleModsSelected()
         {
-            // Only the mods currently shown are touched; mods hidden by the mode filter keep their
-            // state.
+            // Every mod is shown, the other mode's too, so every mod is touched.
             foreach (ModViewModel modVM in this.ModListViewModel.Mods)
             {
                 modVM.IsChecked = _selectAll;

@@ -6,7 +6,7 @@ using System.Linq;
 namespace ModLauncherWPF
 {
     /// <summary>
-    /// Keeps every mod in AllMods and exposes a filtered or reordered view in Mods. The
+    /// Keeps every mod in AllMods and shows them in Mods ordered for the current mode. The
     /// parameterless constructor and public setters are there so XmlSerializer can rebuild it.
     /// </summary>
     public class ModListViewModel : Notifier
@@ -25,11 +25,8 @@ namespace ModLauncherWPF
                 _allMods.Add(new ModViewModel(mod));
             }
 
-            // The first view shows only mods that match the mode, while FilterModList shows all of
-            // them. What a mode switch displays therefore differs from what construction and
-            // refresh display.
-            ObservableCollection<ModViewModel> modCollection = new ObservableCollection<ModViewModel>(from modVM in _allMods where modVM.ModMode == currentMode select modVM);
-            Mods = modCollection;
+            // Shown as a mode switch shows them: every mod, the other mode's flagged and last.
+            FilterModList(currentMode);
         }
 
         private ObservableCollection<ModViewModel> _mods = new ObservableCollection<ModViewModel>();
@@ -83,8 +80,7 @@ namespace ModLauncherWPF
                 AllMods.Add(new ModViewModel(mod));
             }
 
-            ObservableCollection<ModViewModel> modCollection = new ObservableCollection<ModViewModel>(from modVM in _allMods where modVM.ModMode == CurrentMode select modVM);
-            Mods = modCollection;
+            FilterModList(CurrentMode);
         }
 
         /// <summary>

@@ -16,6 +16,11 @@ namespace ModLauncher.Tests
             return new Mod { m_name = name, m_modID = name, m_description = name + " text", m_requiresExpansion = requiresExpansion };
         }
 
+        private static string[] Shown(ModListViewModel list)
+        {
+            return list.Mods.Select(mod => mod.ModName + (mod.ShowWarningIcon ? " (!)" : string.Empty)).ToArray();
+        }
+
         private static readonly Mod[] Mods = { NewMod("BaseOne", false), NewMod("XpackOne", true), NewMod("BaseTwo", false) };
 
         [Fact]
@@ -50,8 +55,22 @@ namespace ModLauncher.Tests
 
             list.CurrentMode = XCOM2Mode.Expansion1;
 
-            Assert.Equal(new[] { "XPACKONE", "BASEONE", "BASETWO" }, list.Mods.Select(mod => mod.ModName));
-            Assert.Equal(new[] { false, true, true }, list.Mods.Select(mod => mod.ShowWarningIcon));
+            Assert.Equal(new[] { "XPACKONE", "BASEONE (!)", "BASETWO (!)" }, Shown(list));
+        }
+
+        [Fact]
+        public void BuiltAndRefreshedListsMatchTheListAfterModeSwitches()
+        {
+            ModListViewModel list = new ModListViewModel(Mods, XCOM2Mode.BaseGame);
+            string[] built = Shown(list);
+            Assert.Equal(new[] { "BASEONE", "BASETWO", "XPACKONE (!)" }, built);
+
+            list.CurrentMode = XCOM2Mode.Expansion1;
+            list.CurrentMode = XCOM2Mode.BaseGame;
+            Assert.Equal(built, Shown(list));
+
+            list.UpdateModList(Mods);
+            Assert.Equal(built, Shown(list));
         }
 
         [Fact]

@@ -71,6 +71,19 @@ namespace Steamworks
         }
     }
 
+    public static class SteamUtils
+    {
+        /// <summary>
+        /// True when the stand-in's setting STEAM_STANDIN_BIGPICTURE is 1 or true.
+        /// </summary>
+        public static bool IsSteamInBigPictureMode()
+        {
+            SteamAPI.CheckInitialized();
+            string setting = SteamAPI.Setting("STEAM_STANDIN_BIGPICTURE");
+            return setting == "1" || string.Equals(setting, "true", StringComparison.OrdinalIgnoreCase);
+        }
+    }
+
     public sealed class CallResult<T> where T : struct
     {
         public delegate void APIDispatchDelegate(T param, bool bIOFailure);
