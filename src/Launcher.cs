@@ -6,6 +6,7 @@ using System.Windows;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ModLauncherWPF
 {
@@ -56,6 +57,7 @@ namespace ModLauncherWPF
             // throws.
             RegistryKey steam = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Classes\steam\Shell\Open\Command");
             string steam_exe = (string)steam.GetValue(null);
+            steam.Close();
             // Keeps everything up to and including ".exe" and drops the quotes, so a value like
             // "\"C:\\Steam\\steam.exe\" -- \"%1\"" becomes C:\Steam\steam.exe.
             steam_exe = steam_exe.Substring(0, steam_exe.IndexOf(".exe") + 4);
@@ -70,6 +72,7 @@ namespace ModLauncherWPF
         {
             RegistryKey steam = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Classes\steam\Shell\Open\Command");
             string steam_exe = (string)steam.GetValue(null);
+            steam.Close();
             steam_exe = steam_exe.Substring(0, steam_exe.IndexOf(".exe") + 4);
             steam_exe = steam_exe.Trim(new char[] { '\"' });
             string steam_exe_dir = Path.GetDirectoryName(steam_exe);
@@ -130,9 +133,9 @@ namespace ModLauncherWPF
             CmdLineArgList.Add("-LANGUAGE=" + Language);
 
             Process proc = new Process();
-            // Joined with single spaces and no quoting, so a forwarded argument that contains a
-            // space splits into two.
-            proc.StartInfo.Arguments = string.Join(" ", CmdLineArgList.ToArray());
+            // Joined with single spaces; a forwarded argument that contains a space is quoted, so
+            // it stays one argument.
+            proc.StartInfo.Arguments = string.Join(" ", CmdLineArgList.Select(Arg => Arg.Contains(" ") ? "\"" + Arg + "\"" : Arg).ToArray());
             proc.StartInfo.UseShellExecute = true;
             proc.StartInfo.FileName = AppEXE;
             proc.StartInfo.WorkingDirectory = Path.GetDirectoryName(AppEXE);

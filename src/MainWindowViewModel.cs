@@ -532,7 +532,7 @@ namespace ModLauncherWPF
             else
             {
                 //  Remove any subscribed mods from DefaultModsOptions.ini and DefaultXComEngine.ini
-                ClearIniFileSection(Path.Combine(GameConfigPath, DefaultModOptionsFile), XComModOptionsIniSection);
+                ClearIniFileSection(Path.Combine(RootConfigPath, DefaultModOptionsFile), XComModOptionsIniSection);
                 ClearIniFileSection(Path.Combine(GameConfigPath, DefaultXComEngineFile), DownloadableContentEnumeratorIniSection);
             }
 
@@ -566,15 +566,20 @@ namespace ModLauncherWPF
                         modVM.ModData = null;
                         modVM.ModDescription = string.Empty;
                     }
-                    serializer.Serialize(writer, _modListViewModel);
-
-                    //  Restore mod data to the model
-                    foreach (ModViewModel modVM in _modListViewModel.AllMods)
+                    try
                     {
-                        modVM.ModData = saveData[modVM].ModData;
-                        modVM.ModDescription = saveData[modVM].Description;
+                        serializer.Serialize(writer, _modListViewModel);
                     }
-                    saveData.Clear();
+                    finally
+                    {
+                        //  Restore mod data to the model, even when the save fails
+                        foreach (ModViewModel modVM in _modListViewModel.AllMods)
+                        {
+                            modVM.ModData = saveData[modVM].ModData;
+                            modVM.ModDescription = saveData[modVM].Description;
+                        }
+                        saveData.Clear();
+                    }
                 }
             }
             catch (Exception ex)
