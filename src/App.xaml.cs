@@ -19,7 +19,7 @@ namespace ModLauncherWPF
             {
                 // The result is not checked; if the Steam API is not up, the language query below
                 // is expected to throw InvalidOperationException, which leads to the error box.
-                bool bInitializeSteam = Steamworks.SteamAPI.InitSafe();
+                SteamAPI.InitSafe();
                 string SteamLanguage = Launcher.GetSteamLanguage();
                 Launcher.EnableBigPicture(SteamUtils.IsSteamInBigPictureMode());
                 string GameLanguage = Launcher.GetGameLanguage();

@@ -427,7 +427,7 @@ namespace ModLauncherWPF
                     }
 
                     //  Tell the user that all bets are off regarding previous mod load lists.
-                    string errorText = string.Format($"Unable to determine which mods were previously enabled.");
+                    string errorText = "Unable to determine which mods were previously enabled.";
                     MessageBox.Show(errorText, "File load error!");
                 }
             }
@@ -777,9 +777,8 @@ namespace ModLauncherWPF
         public void RefreshCommandExecute(object context)
         {
             m_modList = GetMods();
-            IEnumerable<Mod> mods = m_modList;
 
-            _modListViewModel.UpdateModList(mods);
+            _modListViewModel.UpdateModList(m_modList);
         }
 
         public void WorkshopCommandExecute(object context)
@@ -811,12 +810,12 @@ namespace ModLauncherWPF
 
         private void PopulateBackgroundBrushDictionary()
         {
-            _backgroundBrushes[XCOM2Mode.BaseGame] = (Brush) ConstructImageBrush(@"Resources/Images/LauncherBG.png");
-            _backgroundBrushes[XCOM2Mode.Expansion1] = (Brush) ConstructImageBrush(@"Resources/Images/XPACK_Installer_bg.png");
+            _backgroundBrushes[XCOM2Mode.BaseGame] = ConstructImageBrush(@"Resources/Images/LauncherBG.png");
+            _backgroundBrushes[XCOM2Mode.Expansion1] = ConstructImageBrush(@"Resources/Images/XPACK_Installer_bg.png");
         }
 
         /// <summary>
-        /// Returns null when the URI cannot be built, and the cast above then stores a null brush.
+        /// Returns null when the URI cannot be built, and a null brush is then stored above.
         /// </summary>
         private ImageBrush ConstructImageBrush(string imagePath) {
             var uriString = "pack://application:,,,/ModLauncherWPF;component/" + imagePath;
