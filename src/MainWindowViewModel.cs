@@ -386,8 +386,8 @@ namespace ModLauncherWPF
         /// </summary>
         private void RestoreEnabledMods()
         {
-            string logDirectory = Path.GetDirectoryName(SavedModsLocation);
-            CreateDirectory(logDirectory);
+            string savedModsDirectory = Path.GetDirectoryName(SavedModsLocation);
+            CreateDirectory(savedModsDirectory);
 
             if (File.Exists(SavedModsLocation))
             {
@@ -433,15 +433,15 @@ namespace ModLauncherWPF
             }
         }
 
-        void CreateDirectory(string logDirectory)
+        void CreateDirectory(string directory)
         {
-            if (!Directory.Exists(logDirectory))
+            if (!Directory.Exists(directory))
             {
-                Directory.CreateDirectory(logDirectory);
+                Directory.CreateDirectory(directory);
             }
         }
 
-        #region XCOM2 Mod Access - static methods
+        #region XCOM2 Mod Access
 
         /// <summary>
         /// Subscribed mods come first, then local ones; duplicates across the two sources are not
@@ -619,10 +619,10 @@ namespace ModLauncherWPF
         {
             //  Determine if the tool is ran in the XCom2-WOTC folder and if so get the path to the rest of the tools
             Assembly executingAssembly = Assembly.GetExecutingAssembly();
-            string executableDirectory = executingAssembly.Location;
+            string executablePath = executingAssembly.Location;
             // Goes four directory levels above the assembly file, which assumes the launcher sits
             // three folders below the game root.
-            string detectedXCOMPath = Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(executableDirectory))));
+            string detectedXCOMPath = Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(executablePath))));
 
             if(IsRunningFromSteam)
             {
@@ -822,8 +822,8 @@ namespace ModLauncherWPF
             Uri uri = null;
             if (Uri.TryCreate(uriString, UriKind.Absolute, out uri))
             {
-                var imageBrush = new BitmapImage(uri);
-                return new ImageBrush(imageBrush);
+                var image = new BitmapImage(uri);
+                return new ImageBrush(image);
             }
 
             return null;
