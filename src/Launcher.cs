@@ -70,12 +70,7 @@ namespace ModLauncherWPF
         // steam library folder other than the main Steam folder
         public static void SetWorkingDirectory()
         {
-            RegistryKey steam = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Classes\steam\Shell\Open\Command");
-            string steam_exe = (string)steam.GetValue(null);
-            steam.Close();
-            steam_exe = steam_exe.Substring(0, steam_exe.IndexOf(".exe") + 4);
-            steam_exe = steam_exe.Trim(new char[] { '\"' });
-            string steam_exe_dir = Path.GetDirectoryName(steam_exe);
+            string steam_exe_dir = GetInstalledSteamRoot();
 
             // Assumes the game sits in the main Steam library.
             string install_dir = System.IO.Path.Combine(steam_exe_dir, @"steamapps\common\Lazarus");
